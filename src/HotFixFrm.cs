@@ -433,9 +433,9 @@ namespace Velnetix.NewWordList
                                 foreach (DataRow row in listTable.Rows)
                                 {
                                     // Three cases decide the new id. A dictionary hit takes the
-                                    // dictionary id; otherwise a value passing the "1000000" check
-                                    // keeps its old id; anything else gets the next id from
-                                    // cntIndex. In each case the parked progress follows its word
+                                    // dictionary id; otherwise an old id of 1000000 or more (one
+                                    // handed out for a word the dictionary lacks) keeps its id;
+                                    // anything else gets the next id from cntIndex. In each case the parked progress follows its word
                                     // and is removed from tempVocaModelDict.
                                     addTimeString = row["cntId"].ToString().Trim();
                                     cntIdUInt32 = Convert.ToInt32(row["cntId"]);
@@ -456,7 +456,7 @@ namespace Velnetix.NewWordList
                                         }
                                         addTimeString = newCntId.ToString();
                                     }
-                                    else if (addTimeString.CompareTo("1000000") >= 0)
+                                    else if (cntIdUInt32 >= 1000000)
                                     {
                                         if (tempVocaModelDict.ContainsKey(cntIdUInt32))
                                         {
@@ -818,7 +818,7 @@ namespace Velnetix.NewWordList
                                         }
                                         addTimeString = newCntId.ToString();
                                     }
-                                    else if (addTimeString.CompareTo("1000000") >= 0)
+                                    else if (cntIdUInt32 >= 1000000)
                                     {
                                         if (tempVocaModelDict.ContainsKey(cntIdUInt32))
                                         {

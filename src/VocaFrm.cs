@@ -108,7 +108,7 @@ namespace Velnetix.NewWordList
 
         private void ResizeHelper_ResizeFinish(object sender, EventArgs e)
         {
-            this.wbMain.Document.InvokeScript("AdjustWordListSize", null);
+            this.wbMain.Document.InvokeScript("AdjustWordListSize");
         }
 
         private void wbMain_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)

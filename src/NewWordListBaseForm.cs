@@ -1,0 +1,20 @@
+using System.Windows.Forms;
+using Velnetix.Ehc.UI.Controls;
+
+namespace Velnetix.NewWordList
+{
+    /// <summary>
+    /// 生词本窗体的基类
+    /// </summary>
+    public class NewWordListBaseForm : Form
+    {
+        protected const int WS_MINIMIZEBOX = 0x00020000;
+        protected const int WS_MAXIMIZEBOX = 0x00010000;
+        protected const int WS_SYSMENU = 0x00080000;
+        protected const int WM_SYSCOMMAND = 0x0112;
+        protected const int SC_MAXIMIZE = 0xF030;
+
+        //拖动标题栏移动窗体
+        protected FormMover _movingHelper;
+    }
+}

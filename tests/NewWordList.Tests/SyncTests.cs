@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using SkyDriveSyncUtil;
+using Velnetix.Ehc.Core;
+using Velnetix.NewWordList;
+using Xunit;
+
+namespace NewWordList.Tests
+{
+    public class SyncTests
+    {
+        /// <summary>Points this machine's sync stand-in at the account and the shared cloud folder.</summary>
+        private static void UseAccount(string cloud)
+        {
+            ConfigManager conf = new ConfigManager(Path.Combine(IOUtility.AppDataDir, "NewWordList", "config", "SyncService.ini"), false);
+            conf.SetValue("Account", "CID", "alice");
+            conf.SetValue("Account", "FirstName", "Alice");
+            conf.SetValue("Account", "LastName", "Liddell");
+            conf.SetValue("Store", "Folder", cloud);
+        }
+
+        private static string NewCloud()
+        {
+            return Path.Combine(Ui.DataRoot, "cloud-" + Guid.NewGuid().ToString("N"));
+        }
+
+        private static void SyncAndWait(VocaFrm frm)
+        {
+            Ui.Do(() => frm.Sync());
+            Ui.WaitFor(() => !Ui.Field<bool>(frm, "_isSyncing"), 30);
+        }
+
+        [Fact]
+        public void SignInShowsTheUserAndSignOffTheLoginLink()
+        {
+            VocaFrm frm = Ui.Start();
+            UseAccount(NewCloud());
+
+            Assert.True(Ui.Do(() => frm.SignIn()));
+            Ui.WaitFor(() => Ui.Field<Label>(frm, "UserNameLbl").Visible);
+            Assert.Equal("Liddell Alice", Ui.Do(() => Ui.Field<Label>(frm, "UserNameLbl").Text));
+            Assert.False(Ui.Do(() => Ui.Field<LinkLabel>(frm, "LogonLbl").Visible));
+
+            Ui.Do(() => Ui.Field<ToolStripMenuItem>(frm, "ToolStripMenuItem").PerformClick());
+            Assert.True(Ui.Do(() => Ui.Field<LinkLabel>(frm, "LogonLbl").Visible));
+            Assert.Null(SqlCeHelper.GetUserInfo_LoggedIn());
+        }
+
+        [Fact]
+        public void TwoMachinesShareNotebooksWordsAndDeletions()
+        {
+            string cloud = NewCloud();
+            WordTests.Prepare("Shared");
+            UseAccount(cloud);
+            WordTests.AddWords("Shared", "apple", "Banana");
+            VocaFrm frm = Ui.Restart();
+            Ui.Do(() => frm.SignIn());
+            Ui.WaitFor(() => Ui.Field<Label>(frm, "UserNameLbl").Visible);
+            SyncAndWait(frm);
+            Assert.Empty(Ui.Errors);
+            // The sync's worker ends with the purge; this machine's data must not change under it.
+            System.Threading.Thread.Sleep(1000);
+
+            Ui.OnMachine("second-" + Guid.NewGuid().ToString("N"), delegate()
+            {
+                UseAccount(cloud);
+                NWLSyncProxy proxy = new NWLSyncProxy();
+                proxy.SignIn();
+                UserInfo user = SqlCeHelper.GetUserInfo_LoggedIn();
+                proxy.StartSync(user);
+                Assert.NotNull(WordTests.Word("Shared", "apple"));
+                FCVocaPhraseList list = FCVocaPhraseList.Load(true, true, NotebookTests.Book("Shared").GUID);
+                list.Remove(new List<string> { "12" }, NotebookTests.Book("Shared").GUID);
+                proxy.StartSync(user);
+                Assert.Equal((int)NWLSyncErrors.OK, proxy.GetSyncResult());
+            });
+
+            lock (Ui.Scripts)
+                Ui.Scripts.Clear();
+            SyncAndWait(frm);
+            Assert.Null(WordTests.Word("Shared", "Banana"));
+            Assert.NotNull(WordTests.Word("Shared", "apple"));
+            // The deletion has been carried, so the row is purged.
+            Ui.WaitFor(() => Convert.ToInt64(Data.Scalar("select count(*) from NewWordList where cntId = 12")) == 0);
+            lock (Ui.Scripts)
+                Assert.Contains(Ui.Scripts, s => s.Contains("endSyncFront"));
+        }
+
+        [Fact]
+        public void SyncWhileSignedOutSignsInFirst()
+        {
+            string cloud = NewCloud();
+            VocaFrm frm = Ui.Start();
+            UseAccount(cloud);
+
+            Ui.Do(() => frm.Sync());
+            Ui.WaitFor(() => File.Exists(Path.Combine(cloud, "alice.xml")) && !Ui.Field<bool>(frm, "_isSyncing"), 30);
+            Assert.True(Ui.Do(() => Ui.Field<Label>(frm, "UserNameLbl").Visible));
+        }
+
+        /// <summary>Gives the system notebook's word "apple" a definition changed at the given time.</summary>
+        private static void SetApple(string defi, DateTime modified)
+        {
+            FCVocaPhraseList list = FCVocaPhraseList.Load(true, true, FCNoteBookUnit.Default.GUID);
+            FCVocaPhrase apple = list.GetPhrase("11");
+            if (apple == null)
+            {
+                apple = new FCVocaPhrase { Key = 11, SrcPhrase = "apple", SoundMark = "", Note = "", UnitID = FCNoteBookUnit.Default.GUID, AddTime = "2020-01-01 00:00:00" };
+                list.AddPhrase(apple, false);
+            }
+            apple.Explanation = defi;
+            list.EditPharse(apple);
+            Data.Scalar("update NewWordList set LastModifiedTime = @p0 where cntId = 11", modified);
+        }
+
+        private static string Apple()
+        {
+            return FCVocaPhraseList.Load(true, true, FCNoteBookUnit.Default.GUID).GetPhrase("11").Explanation;
+        }
+
+        [Fact]
+        public void TheNewerChangeWinsBothWaysAndAFailedSyncChangesNothing()
+        {
+            string cloud = NewCloud();
+            string x = "x-" + Guid.NewGuid().ToString("N"), y = "y-" + Guid.NewGuid().ToString("N");
+            NWLSyncProxy proxy = new NWLSyncProxy();
+            Action sync = delegate()
+            {
+                UseAccount(cloud);
+                proxy.SignIn();
+                proxy.StartSync(SqlCeHelper.GetUserInfo_LoggedIn());
+                Assert.Equal((int)NWLSyncErrors.OK, proxy.GetSyncResult());
+            };
+
+            Ui.OnMachine(x, delegate() { SetApple("old", new DateTime(2020, 1, 1)); sync(); });
+            Ui.OnMachine(y, delegate() { SetApple("new", new DateTime(2021, 1, 1)); sync(); Assert.Equal("new", Apple()); });
+            Ui.OnMachine(x, delegate() { sync(); Assert.Equal("new", Apple()); SetApple("newest", new DateTime(2022, 1, 1)); sync(); });
+            Ui.OnMachine(y, delegate() { sync(); Assert.Equal("newest", Apple()); });
+
+            File.WriteAllText(Path.Combine(cloud, "alice.xml"), "not a cloud file");
+            Ui.OnMachine(y, delegate()
+            {
+                SetApple("local", new DateTime(2023, 1, 1));
+                proxy.StartSync(SqlCeHelper.GetUserInfo_LoggedIn());
+                Assert.Equal((int)NWLSyncErrors.SyncError, proxy.GetSyncResult());
+                Assert.Equal("local", Apple());
+            });
+        }
+    }
+}
