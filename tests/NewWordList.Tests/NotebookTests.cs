@@ -7,12 +7,12 @@ namespace NewWordList.Tests
 {
     public class NotebookTests
     {
-        public static FCNoteBookUnit Book(string name)
+        internal static FCNoteBookUnit Book(string name)
         {
             return new NoteBookUnitList().UnitList.Find(b => b.DisplayName == name);
         }
 
-        public static FCNoteBookUnit NewBook(string name)
+        internal static FCNoteBookUnit NewBook(string name)
         {
             string errMsg;
             FCNoteBookUnit unit;

@@ -97,7 +97,11 @@ namespace NewWordList.Tests
             if (!_marshal.InvokeRequired)
                 return f();
             IAsyncResult call = _marshal.BeginInvoke(f);
-            Assert.True(call.AsyncWaitHandle.WaitOne(60000), "the UI thread is stuck: " + string.Join(" | ", Messages.ToArray()));
+            // A call still waiting after a second is posted again behind another, in case the
+            // loop missed its wake-up.
+            for (int i = 0; i < 60 && !call.AsyncWaitHandle.WaitOne(1000); i++)
+                _marshal.BeginInvoke(new MethodInvoker(delegate() { }));
+            Assert.True(call.IsCompleted, "the UI thread is stuck: " + string.Join(" | ", Messages.ToArray()) + " " + string.Join(" | ", Errors.ConvertAll(e => e.Message).ToArray()));
             return (T)_marshal.EndInvoke(call);
         }
 

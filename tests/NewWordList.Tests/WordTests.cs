@@ -10,7 +10,7 @@ namespace NewWordList.Tests
         private static System.DateTime _clock = System.DateTime.Now.AddDays(-1);
 
         /// <summary>Starts on new data that holds the named notebooks.</summary>
-        public static void Prepare(params string[] books)
+        internal static void Prepare(params string[] books)
         {
             Ui.Start();
             foreach (string name in books)
@@ -18,7 +18,7 @@ namespace NewWordList.Tests
         }
 
         /// <summary>Starts the program again and opens the notebook's word list.</summary>
-        public static VocaFrm Open(string book)
+        internal static VocaFrm Open(string book)
         {
             VocaFrm frm = Ui.Restart();
             Ui.Do(() => frm.GotoBookunit(NotebookTests.Book(book).GUID));
@@ -26,14 +26,14 @@ namespace NewWordList.Tests
             return frm;
         }
 
-        public static FCVocaPhrase Word(string book, string headword)
+        internal static FCVocaPhrase Word(string book, string headword)
         {
             return FCVocaPhraseList.Load(true, true, NotebookTests.Book(book).GUID).PhraseList.Find(
                 p => string.Equals(p.SrcPhrase, headword, System.StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>Adds the words, each a second after the one before.</summary>
-        public static void AddWords(string book, params string[] headwords)
+        internal static void AddWords(string book, params string[] headwords)
         {
             string guid = NotebookTests.Book(book).GUID;
             FCVocaPhraseList list = FCVocaPhraseList.Load(true, true, guid);
