@@ -13,12 +13,12 @@ namespace Velnetix.NewWordList
         private EhcBorderPanel pnlContainer;
         private System.Windows.Forms.Panel pnlTitle;
         private System.Windows.Forms.PictureBox ptbTitle;
-        private System.Windows.Forms.Label lblTitle;
+        protected System.Windows.Forms.Label lblTitle;
         private System.Windows.Forms.Panel pnlBody;
         private System.Windows.Forms.Label lblPhrase;
-        private System.Windows.Forms.TextBox txtPhrase;
+        protected System.Windows.Forms.TextBox txtPhrase;
         private System.Windows.Forms.Label lblPhonetic;
-        private System.Windows.Forms.TextBox txtPhonetic;
+        protected System.Windows.Forms.TextBox txtPhonetic;
         private System.Windows.Forms.Label lblExplanation;
         private System.Windows.Forms.TextBox txtExplanation;
         private System.Windows.Forms.Label lblNote;
@@ -72,7 +72,7 @@ namespace Velnetix.NewWordList
         public int NWLID { get; private set; }
 
         //确定按钮处理事件：单词不为空时查词典补全释义和音标，并取得编号
-        private void btnOk_Click(object sender, EventArgs e)
+        protected virtual void btnOk_Click(object sender, EventArgs e)
         {
             string headword = TxtPhrase;
             if (headword.Length > 0)

@@ -46,10 +46,10 @@ namespace NewWordList.Tests
             Assert.Empty(Ui.Run(frm.RenameNotebook));
 
             Ui.Do(() => frm.GetNotebookSingleSelected(guid));
-            Ui.Answer(Ui.Fill("txtName", "Adverbs 2"));
+            Ui.Answer(Ui.Fill("txtName", "Adverbs {2}"));
             Ui.Run(frm.RenameNotebook);
-            Assert.Equal("Adverbs 2", new NoteBookUnitList().GetNoteBook(guid).DisplayName);
-            Assert.Contains("Adverbs 2", Ui.Page());
+            Assert.Equal("Adverbs {2}", new NoteBookUnitList().GetNoteBook(guid).DisplayName);
+            Assert.Contains("<span>Adverbs {2}</span>", Ui.Page());
         }
 
         [Fact]
