@@ -98,6 +98,9 @@ namespace NewWordList.Tests
             Ui.Do(() => frm.Sync());
             Ui.WaitFor(() => File.Exists(Path.Combine(cloud, "alice.xml")) && !Ui.Field<bool>(frm, "_isSyncing"), 30);
             Assert.True(Ui.Do(() => Ui.Field<Label>(frm, "UserNameLbl").Visible));
+            // The sync's worker ends after the state shows it; the next start must not close the
+            // window under it.
+            System.Threading.Thread.Sleep(1000);
         }
 
         /// <summary>Gives the system notebook's word "apple" a definition changed at the given time.</summary>
