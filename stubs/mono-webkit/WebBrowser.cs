@@ -85,19 +85,27 @@ namespace Mono.WebKit
         public void Go(string url)
         {
             pendingUrl = url;
+            KeepDocument();
             timer.Stop();
             timer.Start();
         }
 
         public void Go(string url, LoadFlags flags) => Go(url);
         public void Stop() { pendingUrl = null; timer.Stop(); }
-        // Mono's control asks for a reload whenever it is disabled or enabled, that is around every
-        // modal dialog of its form, and drops its document until the load finishes. The page is a
-        // static file whose DOM this stand-in keeps, so nothing is loaded again: the control's
-        // document is only marked ready again, as the engine of the program's home platform
-        // never reloads there.
-        public void Reload() => ReadyField.SetValue(host, true);
-        public void Reload(ReloadOption option) => Reload();
+        // Mono's control drops its document as soon as a navigation starts, and asks for a reload
+        // whenever it is disabled or enabled, that is around every modal dialog of its form. The
+        // control of the program's home platform keeps the current page until the next one has
+        // loaded, and never reloads there; the program's timers rely on that. So the control's
+        // document is marked ready again until the load events come, and a reload of these static
+        // pages, whose DOM this stand-in keeps, loads nothing.
+        void KeepDocument()
+        {
+            if (document != null)
+                ReadyField.SetValue(host, true);
+        }
+
+        public void Reload() => KeepDocument();
+        public void Reload(ReloadOption option) => KeepDocument();
 
         static readonly FieldInfo ReadyField = typeof(WebBrowserBase).GetField("documentReady", BindingFlags.NonPublic | BindingFlags.Instance);
         public bool Back() => throw new NotSupportedException();

@@ -51,7 +51,19 @@ namespace NewWordList.Tests
                 timer.Tick += AnswerDialogs;
                 timer.Start();
                 ready.Set();
-                Application.Run();
+                while (true)
+                {
+                    try
+                    {
+                        Application.Run();
+                    }
+                    catch (Exception ex)
+                    {
+                        // Mono's loop lets an exception from a timer's Tick through; it would end
+                        // this thread silently.
+                        Errors.Add(ex);
+                    }
+                }
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
@@ -118,12 +130,12 @@ namespace NewWordList.Tests
         /// <summary>Starts the program as Program.Main does, on a new machine: user data of its own.</summary>
         public static VocaFrm Start()
         {
-            UseMachine(Guid.NewGuid().ToString("N"));
-            return Restart();
+            return Restart(false, Guid.NewGuid().ToString("N"));
         }
 
-        /// <summary>Starts the program again on the same data; a window still open is closed first.</summary>
-        public static VocaFrm Restart(bool toDefaultNotebook = false)
+        /// <summary>Starts the program again, on the same data unless a machine is named; a window
+        /// still open is closed first, so that its timers never see another machine's data.</summary>
+        public static VocaFrm Restart(bool toDefaultNotebook = false, string machine = null)
         {
             FieldInfo instance = typeof(VocaFrm).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
             lock (Messages)
@@ -134,6 +146,8 @@ namespace NewWordList.Tests
                 if (old != null)
                     old.Dispose();
                 instance.SetValue(null, null);
+                if (machine != null)
+                    UseMachine(machine);
                 VocaFrm f = VocaFrm.GetInstance(true, toDefaultNotebook);
                 f.Show();
                 return f;
