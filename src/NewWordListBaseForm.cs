@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 using Velnetix.Ehc.UI.Controls;
 
@@ -16,5 +17,16 @@ namespace Velnetix.NewWordList
 
         //拖动标题栏移动窗体
         protected FormMover _movingHelper;
+
+        /// <summary>
+        /// 把宽度限制在MinimumSize和MaximumSize之间（Mono设置这两个属性时不改变窗体大小）
+        /// </summary>
+        protected void FitWidthToSizeLimits()
+        {
+            int width = Width;
+            if (MaximumSize.Width > 0)
+                width = Math.Min(width, MaximumSize.Width);
+            Width = Math.Max(width, MinimumSize.Width);
+        }
     }
 }

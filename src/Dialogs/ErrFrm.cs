@@ -52,11 +52,7 @@ namespace Velnetix.NewWordList
         //消息按窗体宽度换行，窗体高度随消息行数变化
         private void FitMessage()
         {
-            //宽度限制在MinimumSize和MaximumSize之间（Mono设置这两个属性时不改变窗体大小）
-            int width = Width;
-            if (MaximumSize.Width > 0)
-                width = Math.Min(width, MaximumSize.Width);
-            Width = Math.Max(width, MinimumSize.Width);
+            FitWidthToSizeLimits();
 
             lblMsg.Width = ClientSize.Width - lblMsg.Left - 15;
             int textHeight = TextRenderer.MeasureText(lblMsg.Text, lblMsg.Font,
