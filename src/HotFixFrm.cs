@@ -435,8 +435,9 @@ namespace Velnetix.NewWordList
                                     // Three cases decide the new id. A dictionary hit takes the
                                     // dictionary id; otherwise an old id of 1000000 or more (one
                                     // handed out for a word the dictionary lacks) keeps its id;
-                                    // anything else gets the next id from cntIndex. In each case the parked progress follows its word
-                                    // and is removed from tempVocaModelDict.
+                                    // anything else gets the next id from cntIndex. In each case
+                                    // the parked progress follows its word and is removed from
+                                    // tempVocaModelDict.
                                     addTimeString = row["cntId"].ToString().Trim();
                                     cntIdUInt32 = Convert.ToInt32(row["cntId"]);
                                     tempHeadword = row["headword"].ToString().Trim();

@@ -26,6 +26,10 @@ namespace Velnetix.NewWordList
 
         private VocaFrm(bool checkUpdate, bool toDefaultNotebook)
         {
+            // 数据文件在InitializeComponent打开计时器之前检查：更新对话框显示时页面还没有加载
+            _checkUpdate = checkUpdate;
+            CheckDataFile();
+
             InitializeComponent();
 
             string templateDir = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Template");
@@ -44,9 +48,6 @@ namespace Velnetix.NewWordList
             _chroOralph = true;
             _ascOrDesc = false;
             notebookCurrentPage = 1;
-
-            _checkUpdate = checkUpdate;
-            CheckDataFile();
 
             currentDefaultNotebook = SettingHelper.DefaultNotebook;
             _currentNotebookList = new NoteBookUnitList();

@@ -18,16 +18,10 @@ namespace Velnetix.NewWordList
         private System.Windows.Forms.Button btnOk;
         private System.Windows.Forms.Button btnCancel;
 
-        /// <summary>
-        /// bookName为要导入到的生词本名称，null表示当前生词本
-        /// </summary>
         public ImportChoiceFrm(string bookName)
         {
             InitializeComponent();
             _movingHelper = new FormMover(this, pnlTitle);
-
-            if (!string.IsNullOrEmpty(bookName))
-                rbMerge.Text = "导入到生词本“" + bookName + "”";
         }
 
         public bool IsMergeToCurBookSelected

@@ -67,9 +67,7 @@ namespace Velnetix.NewWordList
             msgLabel = lnkMsg;
             buttons = new Button[] { btnOk };
             content = content ?? "";
-            Match link = isLink
-                ? Regex.Match(content, "<a\\s[^>]*?href\\s*=\\s*['\"]([^'\"]*)['\"][^>]*>(.*?)</a\\s*>", RegexOptions.IgnoreCase | RegexOptions.Singleline)
-                : Match.Empty;
+            Match link = Regex.Match(content, "<a\\s[^>]*?href\\s*=\\s*['\"]([^'\"]*)['\"][^>]*>(.*?)</a\\s*>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (link.Success)
             {
                 string before = StripTags(content.Substring(0, link.Index));
@@ -81,7 +79,7 @@ namespace Velnetix.NewWordList
             }
             else
             {
-                lnkMsg.Text = isLink ? StripTags(content) : content;
+                lnkMsg.Text = StripTags(content);
                 lnkMsg.LinkArea = new LinkArea(0, 0);
             }
             FitMessage();

@@ -79,18 +79,7 @@ namespace Velnetix.NewWordList
             {
                 int cntId;
                 string pron;
-                string defi;
-                try
-                {
-                    defi = SqlCeBase.GetPureDefiByHeadword(headword, out cntId, out pron);
-                }
-                catch (Exception)
-                {
-                    //数据文件不可用时按词典中没有这个单词处理
-                    cntId = -1;
-                    pron = null;
-                    defi = null;
-                }
+                string defi = SqlCeBase.GetPureDefiByHeadword(headword, out cntId, out pron);
 
                 if (cntId != -1)
                 {

@@ -16,11 +16,6 @@ namespace Velnetix.Ehc.Core
             // The callers write paths with backslashes; on other systems they are turned into the
             // system's separator.
             _path = path.Replace('\\', Path.DirectorySeparatorChar);
-            if (createIfMissing && !File.Exists(path))
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllText(path, "");
-            }
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using Velnetix.Ehc.Core;
 using Velnetix.NewWordList;
@@ -26,15 +27,17 @@ namespace NewWordList.Tests
             return frm;
         }
 
-        /// <summary>Ends the dictionary stand-ins that the tests started.</summary>
+        /// <summary>Ends the dictionary stand-ins that this test process started, by their id.</summary>
         private static void EndDictionaries()
         {
+            string parent = "PPid:\t" + Process.GetCurrentProcess().Id + "\n";
             foreach (string dir in Directory.GetDirectories("/proc"))
             {
                 int pid;
-                if (int.TryParse(Path.GetFileName(dir), out pid) && File.Exists(Path.Combine(dir, "cmdline"))
+                if (int.TryParse(Path.GetFileName(dir), out pid) && File.Exists(Path.Combine(dir, "status"))
+                    && File.ReadAllText(Path.Combine(dir, "status")).Contains(parent)
                     && File.ReadAllText(Path.Combine(dir, "cmdline")).Contains("BingDict.exe"))
-                    System.Diagnostics.Process.GetProcessById(pid).Kill();
+                    Process.GetProcessById(pid).Kill();
             }
         }
 

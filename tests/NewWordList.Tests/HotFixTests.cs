@@ -35,10 +35,12 @@ namespace NewWordList.Tests
             SettingHelper.ReciteDataVersion = "3.0";
         }
 
-        /// <summary>Starts the program again, answering the update dialog once it has ended.</summary>
+        /// <summary>Starts the program again, answering the update dialog once it has ended and
+        /// the program's timers have ticked a while, as for a user who reads it.</summary>
         private static void RestartAndUpdate(Func<Form, bool> ended)
         {
-            Ui.When(ended, Ui.Ok);
+            DateTime read = DateTime.Now.AddSeconds(3);
+            Ui.When(f => ended(f) && DateTime.Now > read, Ui.Ok);
             Ui.Restart();
             Assert.Equal("3.1.0", SettingHelper.ReciteDataVersion);
         }

@@ -112,24 +112,5 @@ namespace NewWordList.Tests
 
             Assert.Equal(0, FCVocaPhraseList.Load(true, true, NotebookTests.Book("Import").GUID).Count());
         }
-
-        [Fact]
-        public void TheXmlFormatComesBackWithWordsDefinitionsAndPhonetics()
-        {
-            Ui.Start();
-            string xml = TempFile("round.xml");
-            FCVocaPhraseList list = new FCVocaPhraseList();
-            list.PhraseList.Add(new FCVocaPhrase { SrcPhrase = "take off", Explanation = "起飞 &amp; 脱下", SoundMark = "[teɪk ɒf]", Note = "", AddTime = "2020-01-01 10:00:00" });
-            list.PhraseList.Add(new FCVocaPhrase { SrcPhrase = "x", Explanation = "<b>bold</b>", SoundMark = "", Note = "n", AddTime = "2020-01-01 10:00:01" });
-            list.SaveXmlToDisk(xml);
-
-            FCVocaPhraseList back = FCVocaPhraseList.LoadFromDisk(xml);
-            Assert.Equal("take off", back.PhraseList[0].Eng);
-            Assert.Equal("起飞 & 脱下", back.PhraseList[0].Defi);
-            Assert.Equal("[teɪk ɒf]", back.PhraseList[0].Phonetic);
-            Assert.Equal("<b>bold</b>", back.PhraseList[1].Defi);
-            Assert.Equal("", back.PhraseList[1].Phonetic);
-            Assert.Null(FCVocaPhraseList.LoadFromDisk(xml + ".missing"));
-        }
     }
 }

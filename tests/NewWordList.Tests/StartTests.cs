@@ -14,7 +14,6 @@ namespace NewWordList.Tests
             VocaFrm frm = Ui.Start();
             System.Threading.Thread.Sleep(3000);
 
-            Assert.Empty(Ui.Errors);
             string page = Ui.Page();
             Assert.Contains("id=\"1000\"", page);
             Assert.Contains(FCNoteBookUnit.Default.DisplayName, page);

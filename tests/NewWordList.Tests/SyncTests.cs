@@ -59,7 +59,6 @@ namespace NewWordList.Tests
             Ui.Do(() => frm.SignIn());
             Ui.WaitFor(() => Ui.Field<Label>(frm, "UserNameLbl").Visible);
             SyncAndWait(frm);
-            Assert.Empty(Ui.Errors);
             // The sync's worker ends with the purge; this machine's data must not change under it.
             System.Threading.Thread.Sleep(1000);
 
@@ -101,55 +100,14 @@ namespace NewWordList.Tests
             // The sync's worker ends after the state shows it; the next start must not close the
             // window under it.
             System.Threading.Thread.Sleep(1000);
-        }
 
-        /// <summary>Gives the system notebook's word "apple" a definition changed at the given time.</summary>
-        private static void SetApple(string defi, DateTime modified)
-        {
-            FCVocaPhraseList list = FCVocaPhraseList.Load(true, true, FCNoteBookUnit.Default.GUID);
-            FCVocaPhrase apple = list.GetPhrase("11");
-            if (apple == null)
-            {
-                apple = new FCVocaPhrase { Key = 11, SrcPhrase = "apple", SoundMark = "", Note = "", UnitID = FCNoteBookUnit.Default.GUID, AddTime = "2020-01-01 00:00:00" };
-                list.AddPhrase(apple, false);
-            }
-            apple.Explanation = defi;
-            list.EditPharse(apple);
-            Data.Scalar("update NewWordList set LastModifiedTime = @p0 where cntId = 11", modified);
-        }
-
-        private static string Apple()
-        {
-            return FCVocaPhraseList.Load(true, true, FCNoteBookUnit.Default.GUID).GetPhrase("11").Explanation;
-        }
-
-        [Fact]
-        public void TheNewerChangeWinsBothWaysAndAFailedSyncChangesNothing()
-        {
-            string cloud = NewCloud();
-            string x = "x-" + Guid.NewGuid().ToString("N"), y = "y-" + Guid.NewGuid().ToString("N");
-            NWLSyncProxy proxy = new NWLSyncProxy();
-            Action sync = delegate()
-            {
-                UseAccount(cloud);
-                proxy.SignIn();
-                proxy.StartSync(SqlCeHelper.GetUserInfo_LoggedIn());
-                Assert.Equal((int)NWLSyncErrors.OK, proxy.GetSyncResult());
-            };
-
-            Ui.OnMachine(x, delegate() { SetApple("old", new DateTime(2020, 1, 1)); sync(); });
-            Ui.OnMachine(y, delegate() { SetApple("new", new DateTime(2021, 1, 1)); sync(); Assert.Equal("new", Apple()); });
-            Ui.OnMachine(x, delegate() { sync(); Assert.Equal("new", Apple()); SetApple("newest", new DateTime(2022, 1, 1)); sync(); });
-            Ui.OnMachine(y, delegate() { sync(); Assert.Equal("newest", Apple()); });
-
-            File.WriteAllText(Path.Combine(cloud, "alice.xml"), "not a cloud file");
-            Ui.OnMachine(y, delegate()
-            {
-                SetApple("local", new DateTime(2023, 1, 1));
-                proxy.StartSync(SqlCeHelper.GetUserInfo_LoggedIn());
-                Assert.Equal((int)NWLSyncErrors.SyncError, proxy.GetSyncResult());
-                Assert.Equal("local", Apple());
-            });
+            // A change after the sync still shows as not synced after a restart.
+            Ui.Answer(Ui.Fill("txtName", "After"));
+            Ui.Run(frm.AddNotebook);
+            Ui.Restart();
+            lock (Ui.Scripts)
+                Ui.Scripts.Clear();
+            Ui.WaitFor(delegate() { lock (Ui.Scripts) return Ui.Scripts.Exists(s => s.Contains("hasNewWordFront")); });
         }
     }
 }

@@ -8,8 +8,10 @@ using System.Threading;
 using System.Windows.Forms;
 using Velnetix.NewWordList;
 using Xunit;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: NewWordList.Tests.NothingEscapesTheUiLoop]
 
 namespace NewWordList.Tests
 {
@@ -43,7 +45,7 @@ namespace NewWordList.Tests
             Control marshal = null;
             Thread thread = new Thread(delegate()
             {
-                Application.ThreadException += (sender, e) => Errors.Add(e.Exception);
+                Application.ThreadException += (sender, e) => { lock (Errors) Errors.Add(e.Exception); };
                 marshal = new Control();
                 marshal.CreateControl();
                 IntPtr handle = marshal.Handle;
@@ -61,7 +63,8 @@ namespace NewWordList.Tests
                     {
                         // Mono's loop lets an exception from a timer's Tick through; it would end
                         // this thread silently.
-                        Errors.Add(ex);
+                        lock (Errors)
+                            Errors.Add(ex);
                     }
                 }
             });
@@ -237,7 +240,8 @@ namespace NewWordList.Tests
                 }
                 catch (Exception ex)
                 {
-                    Errors.Add(ex);
+                    lock (Errors)
+                        Errors.Add(ex);
                     answer = null;
                 }
                 lock (_answers)
@@ -316,6 +320,23 @@ namespace NewWordList.Tests
                 lock (Scripts)
                     Scripts.Add(message);
             }
+        }
+    }
+
+    /// <summary>Fails every test during which anything escaped the program's UI loop.</summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
+    class NothingEscapesTheUiLoopAttribute : BeforeAfterTestAttribute
+    {
+        public override void Before(MethodInfo methodUnderTest)
+        {
+            lock (Ui.Errors)
+                Ui.Errors.Clear();
+        }
+
+        public override void After(MethodInfo methodUnderTest)
+        {
+            lock (Ui.Errors)
+                Assert.True(Ui.Errors.Count == 0, "escaped the UI loop: " + string.Join(" | ", Ui.Errors.ConvertAll(e => e.ToString()).ToArray()));
         }
     }
 

@@ -56,6 +56,10 @@ function Open(el) {
     window.external.SeeMoreForPhrase();
 }
 
+// 词条按存储的HTML编码传来，搜索列表中显示的文字
 function SearchInBing(word) {
+    var t = document.createElement('textarea');
+    t.innerHTML = word;
+    word = t.value;
     window.open('https://www.bing.com/search?q=' + encodeURIComponent(word), '_blank');
 }

@@ -115,7 +115,6 @@ namespace SkyDriveSyncUtil
                     temp = null;
 
                     ConfigManager status = new ConfigManager(Path.Combine(IOUtility.AppDataDir, "NewWordList\\config\\SkyDriveSyncStatus.ini"), false);
-                    status.SetValue(user.CID, "SyncStatus", ((int)NWLSyncState.OnLine).ToString());
                     status.SetValue(user.CID, "SyncDateTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
 
                     _result = (int)NWLSyncErrors.OK;

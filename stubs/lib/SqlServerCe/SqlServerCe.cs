@@ -34,11 +34,6 @@ namespace System.Data.SqlServerCe
             Inner.Open();
         }
 
-        public void Close()
-        {
-            Inner.Close();
-        }
-
         public SqlCeTransaction BeginTransaction()
         {
             return new SqlCeTransaction(Inner.BeginTransaction());
