@@ -60,8 +60,8 @@ namespace Velnetix.NewWordList
 
             // In background mode no window is built. HandleDataFile runs here up to three times
             // (maxCount 0, 1, 2), sleeping one second after each exception. The first success ends
-            // the whole process with Environment.Exit(0); construction goes on to build the form
-            // only after three failures.
+            // the whole process with Environment.Exit(0); construction goes on to build the form,
+            // which tries once more, only after three failures.
             if (BackgroundUpdate)
             {
                 while (maxCount <= j)
@@ -80,6 +80,8 @@ namespace Velnetix.NewWordList
                     // Reached only when HandleDataFile returned without throwing.
                     Environment.Exit(0);
                 }
+                // The form's own attempt shows its progress and its failure.
+                BackgroundUpdate = false;
             }
 
             this.SetStyle(ControlStyles.UserPaint | ControlStyles.SupportsTransparentBackColor | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
@@ -180,9 +182,8 @@ namespace Velnetix.NewWordList
             string s_CurPath = System.IO.Path.GetDirectoryName(exeLocation);
             string full_path = System.IO.Path.GetFullPath(s_CurPath);
             // The loop walks up one directory per pass from the assembly folder until BingDict.exe
-            // is found. If it reaches the root of the working directory's drive, it gives up and
-            // falls back to the relative "..\\..\\", which then resolves against the working
-            // directory.
+            // is found. If it reaches the root of the assembly's drive, it gives up and falls back
+            // to the relative "..\\..\\", which then resolves against the working directory.
             int depth = 0;
             string up_dir = "";
             //查找词典程序所在目录
@@ -195,7 +196,7 @@ namespace Velnetix.NewWordList
                 full_path = Path.GetFullPath(s_CurPath + up_dir);
                 if (File.Exists(Path.Combine(full_path, "BingDict.exe")))
                     break;
-                if (full_path == Path.GetPathRoot(Path.GetFullPath(".\\")))
+                if (full_path == Path.GetPathRoot(full_path))
                 {
                     full_path = "..\\..\\";
                     break;
@@ -225,13 +226,16 @@ namespace Velnetix.NewWordList
             }
             catch (Exception err)
             {
-                // The stored version is advanced even when migration fails, and the user sees the
-                // error with a Close button; the old data remains in the .bak copy.
-                SettingHelper.ReciteDataVersion = VERSION_LASTEST;
+                // A failed migration puts the user's data back and keeps the stored version, so
+                // the next start tries again. The user sees the error with a Close button; in the
+                // background the failure goes to the constructor's attempts.
+                File.Copy(reciteDatabaseCopy, SettingHelper.ReciteDataFile, true);
                 if (!BackgroundUpdate)
                 {
                     SetArgsAndRePaint("数据更新时产生错误!", true, false);
                 }
+                else
+                    throw;
             }
         }
 
@@ -375,7 +379,7 @@ namespace Velnetix.NewWordList
                         noteBookUnit.DisplayName = row["DisplayName"].ToString();
                         noteBookUnit.CreateTime = Convert.ToDateTime(row["CreateTime"]);
                         noteBookUnit.LastModifiedTime = Convert.ToDateTime(row["LastModifiedTime"]);
-                        noteBookUnit.LastModifiedDevice = row["LastModifiedTime"].ToString();
+                        noteBookUnit.LastModifiedDevice = row["LastModifiedDevice"].ToString();
                         noteBookUnit.DeletedFlag = Convert.ToBoolean(row["DeletedFlag"]);
                         noteBookUnit.IsReadOnly = Convert.ToBoolean(row["IsReadOnly"]);
 
@@ -755,7 +759,7 @@ namespace Velnetix.NewWordList
                             noteBookUnit.DisplayName = row["DisplayName"].ToString();
                             noteBookUnit.CreateTime = Convert.ToDateTime(row["CreateTime"]);
                             noteBookUnit.LastModifiedTime = Convert.ToDateTime(row["LastModifiedTime"]);
-                            noteBookUnit.LastModifiedDevice = row["LastModifiedTime"].ToString();
+                            noteBookUnit.LastModifiedDevice = row["LastModifiedDevice"].ToString();
                             noteBookUnit.DeletedFlag = Convert.ToBoolean(row["DeletedFlag"]);
                             noteBookUnit.IsReadOnly = Convert.ToBoolean(row["IsReadOnly"]);
 
@@ -1025,7 +1029,7 @@ namespace Velnetix.NewWordList
                 full_path = Path.GetFullPath(s_CurPath + up_dir);
                 if (File.Exists(Path.Combine(full_path, "BingDict.exe")))
                     break;
-                if (full_path == Path.GetPathRoot(Path.GetFullPath(".\\")))
+                if (full_path == Path.GetPathRoot(full_path))
                 {
                     full_path = "..\\..\\";
                     break;
@@ -1051,11 +1055,13 @@ namespace Velnetix.NewWordList
             }
             catch(Exception)
             {
-                SettingHelper.ReciteDataVersion = VERSION_LASTEST;
+                File.Copy(reciteDatabaseCopy, SettingHelper.ReciteDataFile, true);
                 if (!BackgroundUpdate)
                 {
                     SetArgsAndRePaint("数据更新时产生错误!", true, false);
                 }
+                else
+                    throw;
             }
         }
 
@@ -1110,6 +1116,8 @@ namespace Velnetix.NewWordList
 
         public void SetArgsAndRePaint(string text, bool isDisplay, bool isOk)
         {
+            // Each call posts an array of its own: the calls queued before it have not run yet.
+            args = new object[3];
             args[0] = text;
             args[1] = isDisplay;
             args[2] = isOk;

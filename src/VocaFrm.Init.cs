@@ -74,7 +74,9 @@ namespace Velnetix.NewWordList
             {
                 using (HotFixFrm hotFix = new HotFixFrm(SettingHelper.ReciteDataVersion, HasNotebookUnit(SettingHelper.ReciteDataVersion)))
                 {
-                    hotFix.ShowDialog();
+                    // 更新失败时数据文件和版本保持原样，下次启动时再更新；没有生词本的旧数据文件本窗体打不开，程序退出
+                    if (hotFix.ShowDialog() != DialogResult.OK && !HasNotebookUnit(SettingHelper.ReciteDataVersion))
+                        Environment.Exit(1);
                 }
             }
         }

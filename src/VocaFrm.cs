@@ -120,6 +120,7 @@ namespace Velnetix.NewWordList
             {
                 this.ShowErrMsg("读取数据时产生错误！");
                 this.Close();
+                return;
             }
 
             // The home page and the word-list page share the divMain container. The loaded URL
@@ -210,6 +211,7 @@ namespace Velnetix.NewWordList
                 pmtfrm.ShowDialog(this);
 
                 this.Close();
+                return;
             }
 
             if (_currentPhraseList == null)
@@ -1403,10 +1405,6 @@ ondblclick=""Open(this);""
                     foreach (FCVocaPhrase p in phraselist.PhraseList)
                     {
                         lineNum++;
-                        // This strips the ASCII punctuation listed in rgx from the imported
-                        // headword before anything else. "don't" becomes "dont"; hyphens and
-                        // spaces are kept.
-                        p.Eng = rgx.Replace(p.Eng, "");
                         if (p.Defi == null || p.Eng == null || p.Date == null)
                         {
                             ErrFrm emFrm = new ErrFrm("文件内容有误，导入失败！");
@@ -1418,6 +1416,10 @@ ondblclick=""Open(this);""
                             emFrm.ShowDialog(this);
                             return;
                         }
+                        // This strips the ASCII punctuation listed in rgx from the imported
+                        // headword once it is known to be there. "don't" becomes "dont"; hyphens
+                        // and spaces are kept.
+                        p.Eng = rgx.Replace(p.Eng, "");
 
                         p.AddTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                         p.LastModifiedTime = p.AddTime;
@@ -1487,10 +1489,6 @@ ondblclick=""Open(this);""
                                     FCVocaPhrase phraseInUnit = this._currentPhraseList.PhraseList.Find(FindPredicat);
                                     p.Key = phraseInUnit.Key;
                                     phrasesToUpdate.Add(p);//修改列表
-                                    // Only the explanation of the in-memory entry is updated here.
-                                    // New entries join the in-memory list only after the database
-                                    // write succeeds.
-                                    phraseInUnit.Explanation = p.Explanation;
                                 }
 
                             }
@@ -1550,10 +1548,12 @@ ondblclick=""Open(this);""
                 else
                 {
                     // Only the merge path touches _currentPhraseList, because a new notebook is
-                    // not the one being viewed.
+                    // not the one being viewed. New and overwritten entries join it only now that
+                    // the database write has succeeded.
                     if (icFrm.IsMergeToCurBookSelected)
                     {
                         _currentPhraseList.AddPhrase(phrasesToAdd);
+                        _currentPhraseList.AddPhrase(phrasesToUpdate);
                     }
                     
                     ErrFrm emFrm = new ErrFrm("导入成功！");
@@ -1740,7 +1740,7 @@ ondblclick=""Open(this);""
             if (regKey != null)
             {
                 progID = regKey.GetValue("Progid").ToString();
-                regKey = null;
+                regKey.Close();
             }
             if (!string.IsNullOrEmpty(progID))
             {
@@ -1748,7 +1748,7 @@ ondblclick=""Open(this);""
                 if (regKey != null)
                 {
                     commandStr = regKey.GetValue("").ToString();
-                    regKey = null;
+                    regKey.Close();
                 }
             }
 
@@ -1758,7 +1758,7 @@ ondblclick=""Open(this);""
                 if (regKey != null)
                 {
                     commandStr = regKey.GetValue("").ToString();
-                    regKey = null;
+                    regKey.Close();
                 }
             }
             if (!string.IsNullOrEmpty(commandStr))
@@ -1785,7 +1785,7 @@ ondblclick=""Open(this);""
             Process p=null;
             try
             {
-                headword = HttpUtility.UrlDecode(headword);
+                headword = HttpUtility.HtmlDecode(headword);
                 string assemblyLocation = Assembly.GetExecutingAssembly().Location;
                 string assemblyDir = Path.GetDirectoryName(assemblyLocation);
 
@@ -1793,8 +1793,8 @@ ondblclick=""Open(this);""
                 int ascendingLevel = 0;
                 string relativePath = "";
                 // This walks up the directory tree one relative-parent step at a time until the
-                // dictionary executable is found. Reaching the root of the working directory's
-                // drive throws, which ends in the error message below.
+                // dictionary executable is found. Reaching the root of the program's drive throws,
+                // which ends in the error message below.
                 while (true)
                 {
                     relativePath = "";
@@ -1806,7 +1806,7 @@ ondblclick=""Open(this);""
                         p = Process.Start(Path.Combine(mainProgramPath,"BingDict.exe"), "/hw=" + headword);
                         break;                        
                     }
-                    else if (mainProgramPath == Path.GetPathRoot(Path.GetFullPath(".\\")))
+                    else if (mainProgramPath == Path.GetPathRoot(mainProgramPath))
                     { throw new Exception("Reach root path when searching the main program!"); }
                     else
                         ascendingLevel++;
@@ -2166,7 +2166,9 @@ ondblclick=""Open(this);""
 
         public bool SignIn()
         {
-            String mWebbrowserVersion = new WebBrowser().Version.ToString();
+            String mWebbrowserVersion;
+            using (WebBrowser browser = new WebBrowser())
+                mWebbrowserVersion = browser.Version.ToString();
             // Only the leading character of the browser control's version is tested. A major
             // version 6 gets an info page, and sign-in is not attempted.
             if (mWebbrowserVersion.Substring(0, 1).Equals("6"))
@@ -2230,13 +2232,19 @@ ondblclick=""Open(this);""
             // finish before _currUser is used here.
             if (_bfirstCheckLoginStatusNotDone) Thread.Sleep(1000);
 
+            // A sign-off on the UI thread sets _currUser to null at any time, so the worker keeps
+            // the user it syncs; signed off before it starts, it leaves _isSyncing for the next
+            // sign-in.
+            UserInfo user = this._currUser;
+            if (user == null) return;
+
             // The state is marked HasNew before syncing, so an interrupted sync still shows
             // pending changes.
-            SqlCeHelper.UpdateUserInfo_SyncStatus("NewWordList", this._currUser.CID, (int)NWLSyncState.HasNew);
+            SqlCeHelper.UpdateUserInfo_SyncStatus("NewWordList", user.CID, (int)NWLSyncState.HasNew);
 
-            _currUser.SyncStatus = (int)NWLSyncState.HasNew;
+            user.SyncStatus = (int)NWLSyncState.HasNew;
 
-            _proxy.StartSync(_currUser);
+            _proxy.StartSync(user);
 
             // The OnLine status set here is how CheckSyncStatus, polling every 500 ms, learns the
             // sync has finished.
@@ -2247,10 +2255,11 @@ ondblclick=""Open(this);""
                 _currUser.SyncDateTime = DateTime.Now;
             }
 
-            ReloadVocaHome();
+            // This runs on a worker thread, so the notebook list is reloaded, the page's URL read
+            // and the page refreshed on the UI thread through Invoke.
+            this.Invoke(new PostSyncEvent(this.ReloadVocaHome));
 
-            // This runs on a worker thread, so the page refresh is marshalled with Invoke.
-            if (this.wbMain.Url.Equals(this._homeUri))
+            if ((bool)this.Invoke(new Func<bool>(() => this.wbMain.Url.Equals(this._homeUri))))
             {
                 this.Invoke(new PostSyncEvent(this.GotoVocaHome));
             }

@@ -50,9 +50,14 @@ namespace NewWordList.Tests
             return Ui.Find(f, "lblTip").Text == "数据更新成功!";
         }
 
+        private static string[] Backups()
+        {
+            return Directory.GetFiles(Path.GetDirectoryName(SettingHelper.ReciteDataFile), "ReciteData.sdf.*.bak");
+        }
+
         private static object InBackup(string sql)
         {
-            string[] backups = Directory.GetFiles(Path.GetDirectoryName(SettingHelper.ReciteDataFile), "ReciteData.sdf.*.bak");
+            string[] backups = Backups();
             Assert.Single(backups);
             return SqlCeBase.ExecuteScalar(string.Format("Data Source={0};", backups[0]), sql);
         }
@@ -113,14 +118,20 @@ namespace NewWordList.Tests
             Assert.Equal(1L, Convert.ToInt64(InBackup("select count(*) from NewWordList")));
         }
 
+        /// <summary>Starts the program with the /update switch on this machine's user data.</summary>
+        private static Process StartUpdate()
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(Path.GetDirectoryName(typeof(VocaFrm).Assembly.Location), "NewWordList.exe") + "\" /update");
+            start.UseShellExecute = false;
+            start.EnvironmentVariables["XDG_CONFIG_HOME"] = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            return Process.Start(start);
+        }
+
         [Fact]
         public void TheUpdateSwitchMigratesInTheBackgroundAndExits()
         {
             MakeV30File();
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(Path.GetDirectoryName(typeof(VocaFrm).Assembly.Location), "NewWordList.exe") + "\" /update");
-            start.UseShellExecute = false;
-            start.EnvironmentVariables["XDG_CONFIG_HOME"] = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            using (Process update = Process.Start(start))
+            using (Process update = StartUpdate())
             {
                 Assert.True(update.WaitForExit(60000));
                 Assert.Equal(0, update.ExitCode);
@@ -128,6 +139,42 @@ namespace NewWordList.Tests
 
             Assert.Equal("3.1.0", SettingHelper.ReciteDataVersion);
             AssertV30Migrated();
+        }
+
+        [Fact]
+        public void AFailedMigrationLeavesTheUsersDataAndVersionForTheNextStart()
+        {
+            string eng = Path.Combine(Path.GetDirectoryName(typeof(VocaFrm).Assembly.Location), "data", "EN", "eng");
+            File.Move(eng, eng + ".away");
+            try
+            {
+                // A 2.0 file, in the update dialog.
+                Ui.Start();
+                Data.Scalar("drop table NotebookUnit");
+                AddOldWord(311, "apple", "1000", "");
+                SettingHelper.ReciteDataVersion = "2.0";
+                Ui.When(f => Ui.Find(f, "lblTip").Text == "数据更新时产生错误!", Ui.Ok);
+                Ui.Run(delegate() { using (HotFixFrm hotFix = new HotFixFrm("2.0")) hotFix.ShowDialog(); });
+                Assert.Equal("2.0", SettingHelper.ReciteDataVersion);
+                Assert.Equal("apple", Data.Scalar("select headword from NewWordList"));
+
+                // A 3.0 file in the background: three attempts, then the dialog's own, which waits.
+                MakeV30File();
+                using (Process update = StartUpdate())
+                {
+                    Ui.WaitFor(() => Backups().Length == 4 || update.HasExited, 30);
+                    System.Threading.Thread.Sleep(2000);
+                    Assert.False(update.HasExited);
+                    update.Kill();
+                    update.WaitForExit();
+                }
+                Assert.Equal("3.0", SettingHelper.ReciteDataVersion);
+                Assert.Equal(4L, Convert.ToInt64(Data.Scalar("select count(*) from NewWordList")));
+            }
+            finally
+            {
+                File.Move(eng + ".away", eng);
+            }
         }
     }
 }
